@@ -1,0 +1,26 @@
+using Knight.Framework.Net;
+
+namespace Game.Net
+{
+    /// <summary>
+    /// Message carrying a single bool. Serialize and Deserialize must stay symmetric so both ends
+    /// read the same bytes.
+    /// </summary>
+    public class CommonBool : INetMessage
+    {
+        public bool Value;
+
+        /// <summary>
+        /// nSize is not checked here. nOffset is passed by reference for the encoder to advance.
+        /// </summary>
+        public void Serialize(byte[] rBuffer, int nSize, ref int nOffset)
+        {
+            NetworkMessageEncode.SerializeBOOL(Value, rBuffer, ref nOffset);
+        }
+
+        public void Deserialize(byte[] rBuffer, int nSize, ref int nOffset)
+        {
+            Value = NetworkMessageEncode.DeserializeBOOL(rBuffer, ref nOffset);
+        }
+    }
+}
