@@ -24,8 +24,8 @@ namespace Example
             var rMainUpdateGo = new GameObject("MainUpdate");
             rMainUpdateGo.AddComponent<AnimCurve>().Curve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 0));
             var rLogic = new GameLogicManager();
-            rLogic.Initialize().GetAwaiter().GetResult();
             rMainUpdateGo.AddComponent<MainUpdate>().GameLogic = rLogic;
+            rLogic.Initialize().GetAwaiter().GetResult();
 
             string rLine;
             while (!Application.IsQuitRequested && (rLine = Console.ReadLine()) != null)
@@ -113,7 +113,7 @@ namespace Example
                     }
                     continue;
                 }
-                Console.WriteLine(rIndent + rProp.Name + " = " + (rValue is string ? "\"" + rValue + "\"" : rValue));
+                Console.WriteLine(rIndent + rProp.Name + " = " + (rValue is string ? "\"" + rValue.ToString().Replace("\n", "\\n") + "\"" : rValue));
             }
         }
     }
