@@ -101,7 +101,9 @@ namespace Game
         #region 其他返回键退出相关方法
         public void Update()
         {
-
+            if (mAdsSDKObject == null)
+            { return; }
+            mAdsSDKObject.Update();
         }
         public void ShowGooglePlayRate()
         {

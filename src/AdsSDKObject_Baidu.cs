@@ -299,8 +299,7 @@ namespace Game
             }
         }
         /// <summary>
-        /// Escape opens the exit ad; this does nothing unless something calls this Update each
-        /// frame.
+        /// Escape opens the exit ad; AdsManager.Update calls this each frame.
         /// </summary>
         public override void Update()
         {

@@ -98,7 +98,7 @@ namespace Game
         [DataBinding]
         public bool IsLocked 
         {
-            get => false;
+            get => mIsLocked;
             set
             {
                 mIsLocked = value;

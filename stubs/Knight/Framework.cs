@@ -366,7 +366,8 @@ namespace Knight.Framework.Sound
 namespace Knight.Framework.Tweening
 {
     /// <summary>
-    /// Moves its transform between From and To over Duration: Play forward, PlayBackwards back.
+    /// Moves its transform between From and To over Duration: Play forward, PlayBackwards back. Prints where it
+    /// stops, as the screen would show it.
     /// </summary>
     public class PositionTweening : MonoBehaviour
     {
@@ -398,6 +399,7 @@ namespace Knight.Framework.Tweening
             if (mProgress == 0 || mProgress == 1)
             {
                 mDirection = 0;
+                Console.WriteLine("[tween] " + name + " at " + transform.localPosition);
             }
         }
     }
