@@ -96,7 +96,7 @@ namespace Example
             }
             Console.WriteLine("loading: " + (GameLoading.Instance.IsShow ? "shown \"" + GameLoading.Instance.Text + "\"" : "hidden"));
             var rActorGo = World.Instance.GameMode?.Actor?.PlayerObj;
-            Console.WriteLine("actor: " + (rActorGo ? rActorGo.transform.position + (rActorGo.activeSelf ? "" : " hidden") : "none"));
+            Console.WriteLine("actor: " + (rActorGo ? rActorGo.transform.position + " " + rActorGo.name + (rActorGo.activeSelf ? "" : " hidden") : "none"));
         }
 
         private static void ShowValues(object rViewModel, string rIndent)

@@ -222,7 +222,7 @@ namespace Knight.Framework
     }
 
     /// <summary>
-    /// The loading screen: its text and whether it shows.
+    /// The loading screen: its text and whether it shows, printed as the screen would show it.
     /// </summary>
     public class GameLoading : TSingleton<GameLoading>
     {
@@ -237,11 +237,13 @@ namespace Knight.Framework
         {
             IsShow = true;
             Text = rText;
+            Console.WriteLine("[loading] shown \"" + rText + "\"");
         }
 
         public void Hide()
         {
             IsShow = false;
+            Console.WriteLine("[loading] hidden");
         }
     }
 
