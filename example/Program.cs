@@ -25,10 +25,17 @@ namespace Example
             rMainUpdateGo.AddComponent<AnimCurve>().Curve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 0));
             var rLogic = new GameLogicManager();
             rMainUpdateGo.AddComponent<MainUpdate>().GameLogic = rLogic;
+
+            // Seeds typed first fix Random before the game builds its stage.
+            string rLine = Console.ReadLine();
+            while (rLine != null && rLine.TrimStart().StartsWith("seed "))
+            {
+                UnityEngine.Random.InitState(int.Parse(rLine.Trim().Substring(5)));
+                rLine = Console.ReadLine();
+            }
             rLogic.Initialize().GetAwaiter().GetResult();
 
-            string rLine;
-            while (!Application.IsQuitRequested && (rLine = Console.ReadLine()) != null)
+            for (; !Application.IsQuitRequested && rLine != null; rLine = Console.ReadLine())
             {
                 string[] rWords = rLine.Split(' ', StringSplitOptions.RemoveEmptyEntries);
                 if (rWords.Length == 0) continue;
