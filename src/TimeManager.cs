@@ -60,7 +60,7 @@ namespace Game
             if (mIsStart)
             {
                 float nClickTime = Time.realtimeSinceStartup - mStartCountTime;
-                mServerRealTime = mNetServerTime + nClickTime;
+                mServerRealTime = mNetServerTime + (double)nClickTime;
             }
 
             if (mTimeSync != null)
