@@ -19,7 +19,6 @@ namespace Game.Core
 
         public string GUID;
         public string ViewName;
-        public State ViewState;
         public ViewController Controller;
     }
 

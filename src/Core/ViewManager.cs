@@ -44,7 +44,6 @@ namespace Game.Core
             View rView = rViewGo.GetComponent<View>();
             rView.GUID = Guid.NewGuid().ToString();
             rView.ViewName = rViewName;
-            rView.ViewState = rViewState;
             rView.Controller = (ViewController)Activator.CreateInstance(Type.GetType(rView.ControllerName), true);
             rView.Controller.View = rView;
 

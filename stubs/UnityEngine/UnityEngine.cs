@@ -338,8 +338,6 @@ namespace UnityEngine
             }
         }
 
-        public GameObject gameObject { get { return this; } }
-
         public bool activeSelf { get { return mActiveSelf; } }
 
         public bool activeInHierarchy
