@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Threading.Tasks;
 using Game.Core;
 using Knight.Core;
 using UnityEngine;
@@ -132,10 +133,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ServerTimeComesFromTheHeartbeatAndRunsOn()
+        public async Task ServerTimeComesFromTheHeartbeatAndRunsOn()
         {
             long nNow = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-            TimeManager.Instance.Initialize().Wait();
+            await TimeManager.Instance.Initialize();
             double fStart = TimeManager.Instance.ServerTime;
             Assert.InRange(fStart, nNow, nNow + 2);
             RunFrames(4);
