@@ -33,6 +33,8 @@ namespace Game
 
         //------------------ 拖尾相关 -----------------------
         private GameObject mTailEffectGo = null;
+        // The lane tween made on the last frame
+        private Tweener mLaneTween = null;
 
         //---------------------------------------------------
         // 是否来到终点跳跃状态
@@ -358,11 +360,12 @@ namespace Game
 
             var rPlayerTransform = mPlayerObj.transform;
             var rTouch = TouchInput.Instance.GetTouch(0);
+            // A new 0.4 s tween toward the current lane's x is started on every frame; the last
+            // frame's one is killed first, so no tween pulls the actor back to a stale position.
+            mLaneTween?.Kill();
             if (mIsRight)
             {
-                // A new 0.4 s tween toward the current lane's x is started on every frame for as
-                // long as the actor is in that lane.
-                DOTween.To
+                mLaneTween = DOTween.To
                  (
                      () => rPlayerTransform.position,
                      x => rPlayerTransform.position = x,
@@ -389,7 +392,7 @@ namespace Game
             }
             else
             {
-                 DOTween.To
+                 mLaneTween = DOTween.To
                  (
                      () => rPlayerTransform.position,
                      x => rPlayerTransform.position = x,

@@ -222,12 +222,12 @@ namespace Game
                     MainPanel.IsDisPlayCountDownAfterVideo = true;
                     TSingleton<World>.Instance.GameMode.CameraRevert();
                     // Watching the video through gives a three-second countdown before play goes
-                    // on; any other result ends the game. Best score is not saved on that failure
-                    // path.
+                    // on; any other result saves the best score and ends the game.
                     TSingleton<CoroutineManager>.Instance.StartHandler(ReliveCountDownAfterVideo(3));
                 }
                 else
                 {
+                    SaveBestScoreToBag();
                     EndGame();
                 }
             });

@@ -228,13 +228,12 @@ namespace Game
 
             // InverseLerp clamps to [0, 1], so once 2.8 s have passed t holds at 1.
             float t = Mathf.InverseLerp(0, mTotalRotateTime, mCurRotateTime);
-            // The curve must end at exactly 1. The spin finishes only when the angle equals the
-            // target exactly.
+            // The curve must end at 1. The spin finishes once the whole rotate time has passed.
             t = TurTableData.Instance.AnimAccleCurve.Curve.Evaluate(t);
 
             mRotateAngleZ = Mathf.Lerp(mLastAngleZ, mTotalRotateAngleZ, t);
             TurnTable.RealRotateAngle = new Vector3(0, 0, mRotateAngleZ);
-            if (TurnTable.RealRotateAngle.z == mTotalRotateAngleZ)
+            if (mCurRotateTime >= mTotalRotateTime)
             {
                 TSingleton<ViewManager>.Instance.Open("KNAwardMassageBox", View.State.Popup, (View rView) =>
                 {

@@ -1,4 +1,4 @@
-// Stand-in for DOTween (DG.Tweening), the tweening library: the one To form the game calls.
+// Stand-in for DOTween (DG.Tweening), the tweening library: the one To form and Kill, which the game calls.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -14,6 +14,14 @@ namespace DG.Tweening
         internal float mDuration;
         internal float mElapsed;
         internal DOSetter<Vector3> mSetter;
+
+        /// <summary>
+        /// Stops the tween where it is.
+        /// </summary>
+        public void Kill()
+        {
+            DOTween.sTweens.Remove(this);
+        }
     }
 
     /// <summary>
@@ -22,7 +30,7 @@ namespace DG.Tweening
     /// </summary>
     public static class DOTween
     {
-        private static readonly List<Tweener> sTweens = new List<Tweener>();
+        internal static readonly List<Tweener> sTweens = new List<Tweener>();
 
         public static Tweener To(DOGetter<Vector3> rGetter, DOSetter<Vector3> rSetter, Vector3 rEndValue, float fDuration)
         {

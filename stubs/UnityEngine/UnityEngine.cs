@@ -115,12 +115,9 @@ namespace UnityEngine
             return f < 0 ? 0 : (f > 1 ? 1 : f);
         }
 
-        /// <summary>
-        /// Gives b itself at t = 1.
-        /// </summary>
         public static float Lerp(float a, float b, float t)
         {
-            return t >= 1 ? b : a + (b - a) * Clamp01(t);
+            return a + (b - a) * Clamp01(t);
         }
 
         public static float InverseLerp(float a, float b, float fValue)

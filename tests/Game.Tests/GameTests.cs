@@ -102,8 +102,10 @@ namespace Game.Tests
             Assert.Equal(-1, rActor[0][0]);
             Assert.True(rActor[1][2] > rActor[0][2] + 5);
 
-            rOutput = new Player().Play("seed 1", kStart, "wait 3", "ad skip", "click KNMainPanel OnWatchVideoBtn_Clicked", "show");
+            var rPlayer = new Player();
+            rOutput = rPlayer.Play("seed 1", kStart, "wait 3", "ad skip", "click KNMainPanel OnWatchVideoBtn_Clicked", "show");
             Assert.Matches("^[0-9]+% COMPLETED$", Player.Last(rOutput, "GameOverProgressTip"));
+            Assert.Equal(1, rPlayer.Saved("GameActor").GetProperty("BestLevelScore").GetInt32());
         }
 
         [Fact]
@@ -181,6 +183,11 @@ namespace Game.Tests
             Assert.Equal(2, rActor.GetProperty("VideoLotteryCount").GetInt32());
             Assert.Equal(Player.Last(rShows[5], "DiamondCount"), rActor.GetProperty("DiamondCount").GetInt32().ToString());
             Assert.Contains("{\"ItemID\":1107,\"Count\":1}", rPlayer.Saved("GameBag").ToString());
+
+            // Seed 10's second spin starts off angle 0, and its end angle misses the target by a rounding step.
+            rOutput = new Player().Play("seed 10", "click KNMainPanel OnTurnTableBtn_Clicked", "click KNTurntable OnBtnShareLottery_Clicked", "wait 3",
+                "click KNAwardMassageBox OnBtnConfirm_Clicked", "click KNTurntable OnBtnShareLottery_Clicked", "wait 3", "show");
+            Assert.Contains("[KNAwardMassageBox]", rOutput);
         }
 
         [Fact]
