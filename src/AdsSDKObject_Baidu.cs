@@ -89,6 +89,11 @@ namespace Game
             mBannerAd.LoadAd();
         }
 
+        public override void CreateBannerAd()
+        {
+            CreateBannerAds(null);
+        }
+
         public override void ShowBannerAd()
         {
             // If no banner has loaded yet, a Show request only starts a load; the banner appears
@@ -158,6 +163,12 @@ namespace Game
             };
             mVideoAd.LoadAd();
         }
+
+        public override void CreateVideoAd()
+        {
+            CreateVideoAds();
+        }
+
         public override void PlayVideoAd(System.Action<bool> rPlayCompleted)
         {
             // A reload is requested when no video is ready, but this call still fails at once. The

@@ -41,8 +41,10 @@ namespace Game
         /// </summary>
         private void Shake(int nMiliSeconds)
         {
-            var rJniLib = new AndroidJavaClass("com.knight.KnightLib");
-            rJniLib.CallStatic("setVibrator", nMiliSeconds);
+            using (var rJniLib = new AndroidJavaClass("com.knight.KnightLib"))
+            {
+                rJniLib.CallStatic("setVibrator", nMiliSeconds);
+            }
         }
 
     }

@@ -159,11 +159,6 @@ namespace Game
             mIsClickedBtnLottery = false;
             TurnTable.Title = TSingleton<LocalizationManager>.Instance.GetMultiLanguage(7003);
             TurnTable.Tip = TSingleton<LocalizationManager>.Instance.GetMultiLanguage(7004);
-            int lotteryCountByVideo = Constant.GetLotteryCountByVideo();
-            int curVideoLotteryCount = TSingleton<Account>.Instance.GameActor.Value.VideoLotteryCount;
-            TurnTable.SpinTip = string.Format(TSingleton<LocalizationManager>.Instance.GetMultiLanguage(7010),
-               curVideoLotteryCount, lotteryCountByVideo);
-
 
             mLastAngleZ = 0;
             mCurAwardIndex = -1;
@@ -176,6 +171,10 @@ namespace Game
                 TSingleton<Account>.Instance.GameActor.Value.ShareLotteryCount = Constant.GetLotteryCountByShare();
                 TSingleton<Account>.Instance.GameActor.Value.LotteryDateTime = DateTime.Now.Ticks;
             }
+            int lotteryCountByVideo = Constant.GetLotteryCountByVideo();
+            int curVideoLotteryCount = TSingleton<Account>.Instance.GameActor.Value.VideoLotteryCount;
+            TurnTable.SpinTip = string.Format(TSingleton<LocalizationManager>.Instance.GetMultiLanguage(7010),
+               curVideoLotteryCount, lotteryCountByVideo);
 
             mFreeLotteryCount = 0;
             mShareLotteryCount = TSingleton<Account>.Instance.GameActor.Value.ShareLotteryCount;

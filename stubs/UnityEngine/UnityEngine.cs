@@ -227,7 +227,7 @@ namespace UnityEngine
     /// <summary>
     /// The device bridge: prints the call it would make.
     /// </summary>
-    public class AndroidJavaClass
+    public class AndroidJavaClass : IDisposable
     {
         private readonly string mClassName;
 
@@ -239,6 +239,13 @@ namespace UnityEngine
         public void CallStatic(string rMethodName, params object[] rArgs)
         {
             Console.WriteLine("[device] " + mClassName + "." + rMethodName + "(" + string.Join(", ", rArgs) + ")");
+        }
+
+        /// <summary>
+        /// Releases the Java reference; the stand-in holds none.
+        /// </summary>
+        public void Dispose()
+        {
         }
     }
 
