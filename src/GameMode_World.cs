@@ -290,16 +290,16 @@ namespace Game
 
             if (!mIsWin)
             {
-                // 30001 carries true only while a revive remains. The count is spent here, so a
-                // second loss sends false.
+                // The relive event carries true only while a revive remains. The count is spent
+                // here, so a second loss sends false.
                 if (mReliveCount > 0)
                 {
-                    EventManager.Instance.Distribute(30001, true);
+                    EventManager.Instance.Distribute(GameEvent.kEventGameRelive, true);
                     mReliveCount--;
                 }
                 else
                 {
-                    EventManager.Instance.Distribute(30001, false);
+                    EventManager.Instance.Distribute(GameEvent.kEventGameRelive, false);
                     mReliveCount = 0;
                 }
                 PlayEffect("Effect_Actor_1_dead", World.Instance.GameMode.Actor.PlayerObj.transform.position,0.8f);
@@ -331,7 +331,7 @@ namespace Game
             }
 
             PlayEffect("Effect_Actor_1_diamond", World.Instance.GameMode.Actor.PlayerObj.transform.position, 2f);
-            EventManager.Instance.Distribute(30003);
+            EventManager.Instance.Distribute(GameEvent.kEventGameWin);
             // Same length as the diamond effect above, so the effect ends before the reset.
             yield return new WaitForSeconds(2f);
             ResetEffect();
@@ -366,7 +366,7 @@ namespace Game
             mActor.Reset(mGameSceneMgr.StartPos);
             mGameSceneMgr.ResetStage();
             ResetEffect();
-            EventManager.Instance.Distribute(30002);
+            EventManager.Instance.Distribute(GameEvent.kEventGameReset);
         }
 
         public void ResetEffect()

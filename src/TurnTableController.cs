@@ -236,7 +236,7 @@ namespace Game
             {
                 TSingleton<ViewManager>.Instance.Open("KNAwardMassageBox", View.State.Popup, (View rView) =>
                 {
-                    TSingleton<EventManager>.Instance.Distribute(60001, mAwardList[mCurAwardIndex].Awards);
+                    TSingleton<EventManager>.Instance.Distribute(GameEvent.kEventOpenAwardsBox, mAwardList[mCurAwardIndex].Awards);
                 });
 
                 // The prize is saved when the wheel stops, not when the spin starts.
@@ -441,8 +441,9 @@ namespace Game
             {
                 TSingleton<Account>.Instance.GameActor.Value.DiamondCount += mAwardList[index].Awards[0].Count;
                 TSingleton<Account>.Instance.GameActor.Save();
-                // Event 31001 is sent only for diamond prizes. Item prizes save the bag instead.
-                TSingleton<EventManager>.Instance.Distribute(31001);
+                // The coin update event is sent only for diamond prizes. Item prizes save the bag
+                // instead.
+                TSingleton<EventManager>.Instance.Distribute(GameEvent.kEventUpdateCoin);
                 return;
             }
             else
