@@ -94,22 +94,19 @@ namespace Game
         public static float EndlessScoredSpeedUp()
         {
 			int nSpeedUp = TSingleton<RofManager>.Instance.RofParameterTable.GetDataByID(8).Param1;
-			float fSpeedUp = float.Parse(nSpeedUp.ToString()) / 1000.0f;
-			return fSpeedUp;
+			return nSpeedUp / 1000.0f;
 		}
 
 		public static float EndlessScoredMaxSpeed()
 		{
             int nSpeedUp = TSingleton<RofManager>.Instance.RofParameterTable.GetDataByID(9).Param1;
-			float fSpeedUp = float.Parse(nSpeedUp.ToString()) / 1000.0f;
-			return fSpeedUp;
+			return nSpeedUp / 1000.0f;
 		}
 
 		public static float EndlessSpeedUpTime()
 		{
             int nSpeedUp = TSingleton<RofManager>.Instance.RofParameterTable.GetDataByID(10).Param1;
-			float fSpeedUp = float.Parse(nSpeedUp.ToString()) / 1000.0f;
-			return fSpeedUp;
+			return nSpeedUp / 1000.0f;
 		}
 
 		/// <summary>

@@ -67,7 +67,6 @@ namespace Game
             await EffectAssetLoader.Instance.Load("game/effect.ab");
 
             // 初始化当前的本地化系统
-            GameLocalization rLocalization = new GameLocalization();
             LocalizationManager.Instance.Initialize(new GameLocalization());
 
             // 所有玩家数据显示

@@ -20,8 +20,7 @@ namespace Game
 
         public void ShakeSeveralTimes()
         {
-            int rShakeCoutns = 2;
-            CoroutineManager.Instance.Start(ShakeInterval(rShakeCoutns));
+            CoroutineManager.Instance.Start(ShakeInterval(2));
         }
 
         /// <summary>

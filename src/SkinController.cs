@@ -79,7 +79,6 @@ namespace Game
         {
             // Relies on CurSkinItemIndex from the preceding select click.
             var config = GameSkin.SkinItems[CurSkinItemIndex];
-            RofItemRow rCfg = TSingleton<RofManager>.Instance.RofItemTable.GetDataByID(config.SkinID);
             RofItemRow rItemConfig = TSingleton<RofManager>.Instance.RofItemTable.GetDataByID(config.SkinID);
             // With too few diamonds, nothing changes and the dialog stays open.
             if (TSingleton<Account>.Instance.GameActor.Value.DiamondCount < rItemConfig.Price)
@@ -156,7 +155,6 @@ namespace Game
                 {
                     case (int)SkinUnLockEnum.CUMULATIVE_DIAMODN:
                         GameSkin.IsBuyToUnlock = true;
-                        RofItemRow rItemConfigSkin = TSingleton<RofManager>.Instance.RofItemTable.GetDataByID(config.SkinID);
                         RofItemRow rSkinConfig = TSingleton<RofManager>.Instance.RofItemTable.GetDataByID(config.SkinID);
                         GameSkin.BoxMessage = string.Format(TSingleton<LocalizationManager>.Instance.GetMultiLanguage((ushort)LocalIndexEnum.UnLockBuy_Tips), rSkinConfig.Price);
                         break;

@@ -183,8 +183,8 @@ namespace Game
             TurnTable.LotteryName = (mFreeLotteryCount == 0 ? TSingleton<LocalizationManager>.Instance.GetMultiLanguage(7006)
                                     : TSingleton<LocalizationManager>.Instance.GetMultiLanguage(7008));
 
-            TurnTable.IsShareLoterryBtnGray = mShareLotteryCount == 0 ? true : false;
-            TurnTable.IsVedioLoterryBtnGray = mVideoLotteryCount == 0 ? true : false;
+            TurnTable.IsShareLoterryBtnGray = mShareLotteryCount == 0;
+            TurnTable.IsVedioLoterryBtnGray = mVideoLotteryCount == 0;
 
             // Five full turns over 2.8 seconds before landing on the prize.
             mRotateCount = 5;
@@ -421,8 +421,8 @@ namespace Game
                (mFreeLotteryCount == 0 ? TSingleton<LocalizationManager>.Instance.GetMultiLanguage(7006)
                        : TSingleton<LocalizationManager>.Instance.GetMultiLanguage(7008));
 
-            TurnTable.IsShareLoterryBtnGray = mShareLotteryCount == 0 ? true : false;
-            TurnTable.IsVedioLoterryBtnGray = mVideoLotteryCount == 0 ? true : false;
+            TurnTable.IsShareLoterryBtnGray = mShareLotteryCount == 0;
+            TurnTable.IsVedioLoterryBtnGray = mVideoLotteryCount == 0;
 
             int lotteryCountByVideo = Constant.GetLotteryCountByVideo();
             int curVideoLotteryCount = TSingleton<Account>.Instance.GameActor.Value.VideoLotteryCount;
@@ -436,10 +436,9 @@ namespace Game
         /// </summary>
         private void SaveAwardToBag(int aIndex)
         {
-            int index = aIndex;
-            if (mAwardList[index].Awards[0].ID == 1)
+            if (mAwardList[aIndex].Awards[0].ID == 1)
             {
-                TSingleton<Account>.Instance.GameActor.Value.DiamondCount += mAwardList[index].Awards[0].Count;
+                TSingleton<Account>.Instance.GameActor.Value.DiamondCount += mAwardList[aIndex].Awards[0].Count;
                 TSingleton<Account>.Instance.GameActor.Save();
                 // The coin update event is sent only for diamond prizes. Item prizes save the bag
                 // instead.
@@ -451,14 +450,14 @@ namespace Game
                 if (TSingleton<Account>.Instance.GameBag.Value.Items == null)
                 {
                     TSingleton<Account>.Instance.GameBag.Value.Items = new List<BagItem>();
-                    TSingleton<Account>.Instance.GameBag.Value.Items.Add(new BagItem() { ItemID = mAwardList[index].Awards[0].ID, Count = 1 });
+                    TSingleton<Account>.Instance.GameBag.Value.Items.Add(new BagItem() { ItemID = mAwardList[aIndex].Awards[0].ID, Count = 1 });
                 }
                 else
                 {
                     bool flag = false;
                     for (int i = 0; i < TSingleton<Account>.Instance.GameBag.Value.Items.Count; i++)
                     {
-                        if (TSingleton<Account>.Instance.GameBag.Value.Items[i].ItemID == mAwardList[index].Awards[0].ID)
+                        if (TSingleton<Account>.Instance.GameBag.Value.Items[i].ItemID == mAwardList[aIndex].Awards[0].ID)
                         {
                             TSingleton<Account>.Instance.GameBag.Value.Items[i].Count++;
                             flag = true;
@@ -468,7 +467,7 @@ namespace Game
 
                     if (!flag)
                     {
-                        TSingleton<Account>.Instance.GameBag.Value.Items.Add(new BagItem() { ItemID = mAwardList[index].Awards[0].ID, Count = 1 });
+                        TSingleton<Account>.Instance.GameBag.Value.Items.Add(new BagItem() { ItemID = mAwardList[aIndex].Awards[0].ID, Count = 1 });
                     }
                 }
             }
@@ -485,7 +484,7 @@ namespace Game
         {
             DateTime preDate = new DateTime(TSingleton<Account>.Instance.GameActor.Value.LotteryDateTime);
             int count = (DateTime.Now.Date - preDate.Date).Days;
-            return count >= 1 ? true : false;
+            return count >= 1;
         }
     }
 }
