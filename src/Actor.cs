@@ -318,9 +318,9 @@ namespace Game
                 int power = 8;
                 // Camera offset is 4*8*p*p - 4*8*p, which is 0 at both ends and -8 at p=0.5, so
                 // the camera distance dips from 11.55 to 3.55 mid-jump and returns to 11.55.
-                float power2 = 4 * power * fProgress * fProgress - 4 * power * fProgress;
+                float fCameraOffset = 4 * power * fProgress * fProgress - 4 * power * fProgress;
                 // 镜头
-                World.Instance.GameMode.CameraController.CameraSettings.Distance = 11.55f + power2;
+                World.Instance.GameMode.CameraController.CameraSettings.Distance = 11.55f + fCameraOffset;
 
                 // InverseLerp clamps to 1, so the jump ends on the first frame the actor has
                 // covered mTotalJumpDistance; the landing height becomes the base height for later

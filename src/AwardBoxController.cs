@@ -61,9 +61,9 @@ namespace Game
                 {
                     // Any other ID is looked up in the item table, and the icon and name come from
                     // that row, so Count is not shown.
-                    RofItemRow staticRofRow = TSingleton<RofManager>.Instance.RofItemTable.GetDataByID(arg.ID);
-                    AwardBox.CurAwardImg = staticRofRow.IconName;
-                    AwardBox.CurAwardName = TSingleton<LocalizationManager>.Instance.GetMultiLanguage(staticRofRow.ID);
+                    RofItemRow rItemRow = TSingleton<RofManager>.Instance.RofItemTable.GetDataByID(arg.ID);
+                    AwardBox.CurAwardImg = rItemRow.IconName;
+                    AwardBox.CurAwardName = TSingleton<LocalizationManager>.Instance.GetMultiLanguage(rItemRow.ID);
                 }
             }
         }

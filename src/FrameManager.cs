@@ -59,12 +59,12 @@ namespace Game
             }
             TSingleton<ViewManager>.Instance.Hide(mMainPanelView.GUID);
 
-            View vewView = null;
+            View rView = null;
             // Preloaded views are shown again rather than reopened, which keeps their state
             // between visits.
-            if (mSubViews.TryGetValue(rViewName, ref vewView))
+            if (mSubViews.TryGetValue(rViewName, ref rView))
             {
-                TSingleton<ViewManager>.Instance.Show(vewView.GUID);
+                TSingleton<ViewManager>.Instance.Show(rView.GUID);
             }
             else
             {

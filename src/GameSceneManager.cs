@@ -82,8 +82,8 @@ namespace Game
             // segment are hidden first, so only the finish shows one.
             if (rGameModeState == GameModeState.Level)
             {
-                var rCurlCount = mLastPlayerScene.ScenObj.transform.childCount;
-                for (int i = 0; i < rCurlCount; i++)
+                var rChildCount = mLastPlayerScene.ScenObj.transform.childCount;
+                for (int i = 0; i < rChildCount; i++)
                 {
                     var rChild = mLastPlayerScene.ScenObj.transform.GetChild(i);
                     if (rChild.name.Contains("LastPoint"))
@@ -119,14 +119,14 @@ namespace Game
                 Debug.LogError("Cannot find stage: " + nStageID);
                 return;
             }
-            List<string> xAllSceneStrs = JsonParser.Parse(rofGameStageRow.AssetPaths).ToList<string>();
+            List<string> rAllSceneStrs = JsonParser.Parse(rofGameStageRow.AssetPaths).ToList<string>();
             // The start piece "2_0" always sits at the origin and provides StartPos.
             mLastPlayerScene = CreateOnePlayerScene("2_0", mCurSceneHeight, 0, null);
             StartPos = mLastPlayerScene.ScenObj.transform.Find("StartPos").transform.position;
             for (int i = 0; i < rofGameStageRow.SenceCount; i++)
             {
-                var rRandomIdx = UnityEngine.Random.Range(0, xAllSceneStrs.Count);
-                string rCurScene = xAllSceneStrs[rRandomIdx];
+                var rRandomIdx = UnityEngine.Random.Range(0, rAllSceneStrs.Count);
+                string rCurScene = rAllSceneStrs[rRandomIdx];
                 // The first segment touches the start piece with no gap; later ones add
                 // SceneZInterval.
                 mLastPlayerScene = CreateOnePlayerScene(rCurScene, mCurSceneHeight, (i == 0) ? 0 : Constant.SceneZInterval(), mLastPlayerScene);

@@ -14,13 +14,13 @@ namespace Game
             Transform rTransform = rPlayerScene.ScenObj.transform;
             for (int i = 0; i < rTransform.childCount; i++)
             {
-                Transform rTransform2 = rTransform.GetChild(i);
-                if (rTransform2.name.Contains("scene_diamond"))
+                Transform rChild = rTransform.GetChild(i);
+                if (rChild.name.Contains("scene_diamond"))
                 {
-                    int randomIndex = Random.Range(0, rTransform2.childCount);
-                    for (int j = 0; j < rTransform2.childCount; j++)
+                    int randomIndex = Random.Range(0, rChild.childCount);
+                    for (int j = 0; j < rChild.childCount; j++)
                     {
-                        Transform rObj = rTransform2.GetChild(j);
+                        Transform rObj = rChild.GetChild(j);
                         rObj.gameObject.SetActive(randomIndex == j);
                     }
                 }

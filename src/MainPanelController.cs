@@ -316,8 +316,8 @@ namespace Game
             // Win bonus is the factor times the level number, e.g. factor 10 at stage 10004 adds
             // 40.
             int nPerLevelEndScored = Constant.PerLevelEndScoredFactor();
-            int nCurLevel = TSingleton<Account>.Instance.GameLevel.Value.CurStageID;
-            int nCurrentLevel = nCurLevel % 10000;
+            int nCurStageID = TSingleton<Account>.Instance.GameLevel.Value.CurStageID;
+            int nCurrentLevel = nCurStageID % 10000;
             mCurScore += nPerLevelEndScored * nCurrentLevel;
             MainPanel.CurLevelScore = mCurScore.ToString();
             // Saving the new total as LevelsScore lets the next level start from it.
@@ -418,8 +418,8 @@ namespace Game
                 {
                     if (TSingleton<World>.Instance.GameMode.IsWin)
                     {
-                        int nCurLevel = TSingleton<Account>.Instance.GameLevel.Value.CurStageID;
-                        int nCurrentLevel = nCurLevel % 10000;
+                        int nCurStageID = TSingleton<Account>.Instance.GameLevel.Value.CurStageID;
+                        int nCurrentLevel = nCurStageID % 10000;
                         if (nCurrentLevel > 3)
                         {
                             TSingleton<AdsManager>.Instance.ShowGooglePlayRate();

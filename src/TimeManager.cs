@@ -59,8 +59,8 @@ namespace Game
         {
             if (mIsStart)
             {
-                float nClickTime = Time.realtimeSinceStartup - mStartCountTime;
-                mServerRealTime = mNetServerTime + (double)nClickTime;
+                float fPassedTime = Time.realtimeSinceStartup - mStartCountTime;
+                mServerRealTime = mNetServerTime + (double)fPassedTime;
             }
 
             if (mTimeSync != null)
@@ -72,8 +72,8 @@ namespace Game
         [MessageHandler((ushort)UdpCommandID.Response_Heartbeat, "Game.Net.CommonN64")]
         void OnSyncServerTime(EventArg rEventArg)
         {
-            CommonN64 mess = rEventArg.Get<CommonN64>(0);
-            if (mess == null)
+            CommonN64 rMessage = rEventArg.Get<CommonN64>(0);
+            if (rMessage == null)
             {
                 return;
             }
@@ -81,7 +81,7 @@ namespace Game
             mIsStart = true;
             // Compares the extrapolated time with the received one. A gap over 1 is only logged;
             // the received value always replaces local time.
-            double nOffTime = mServerRealTime - mess.Value;
+            double nOffTime = mServerRealTime - rMessage.Value;
             if (nOffTime > 1.0f || nOffTime < -1.0f)
             {
                 Debug.Log("本地同步的服务器时间和服务器发的服务器时间误差超过1秒了。");
@@ -90,8 +90,8 @@ namespace Game
             // Restarts the local count at the moment of receipt so that OnUpdate measures from
             // this value.
             mStartCountTime = Time.realtimeSinceStartup;
-            mNetServerTime = mess.Value;
-            mServerRealTime = mess.Value;
+            mNetServerTime = rMessage.Value;
+            mServerRealTime = rMessage.Value;
         }
     }
 }

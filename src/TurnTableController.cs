@@ -203,8 +203,8 @@ namespace Game
             for (int i = 0; i < mRegionCount; i++)
             {
 
-                Vector2 RegionList = new Vector2(mPerRegionAngleZ * i, mPerRegionAngleZ * (i + 1));
-                mRegionList.Add(RegionList);
+                Vector2 rRegion = new Vector2(mPerRegionAngleZ * i, mPerRegionAngleZ * (i + 1));
+                mRegionList.Add(rRegion);
             }
 
             InitAwardList();
@@ -258,7 +258,7 @@ namespace Game
         {
             mCurTurtableItems = new List<RofTurntableRow>();
             RofTable<RofTurntableRow> rofTurntableTable = TSingleton<RofManager>.Instance.RofTurntableTable;
-            CurShowAward mCurShowAward = new CurShowAward();
+            CurShowAward rCurShowAward = new CurShowAward();
             for (int i = 0; i < mRegionCount; i++)
             {
                 RofTurntableRow recordItem = rofTurntableTable.GetDataByRow(i);
@@ -277,16 +277,16 @@ namespace Game
                     // Other IDs are looked up in the item table.
                     if (curKnAwardItem.ID == 1)
                     {
-                        mCurShowAward.CurAwardName = string.Format(TSingleton<LocalizationManager>.Instance.GetMultiLanguage(7002), curKnAwardItem.Count);
-                        mCurShowAward.CurAwardImg = "icon_diamond";
+                        rCurShowAward.CurAwardName = string.Format(TSingleton<LocalizationManager>.Instance.GetMultiLanguage(7002), curKnAwardItem.Count);
+                        rCurShowAward.CurAwardImg = "icon_diamond";
                     }
                     else
                     {
-                        RofItemRow mCurAwardItem = TSingleton<RofManager>.Instance.RofItemTable.GetDataByID(curKnAwardItem.ID);
-                        mCurShowAward.CurAwardName = mCurAwardItem.Name;
-                        mCurShowAward.CurAwardImg = mCurAwardItem.IconName;
+                        RofItemRow rCurAwardItem = TSingleton<RofManager>.Instance.RofItemTable.GetDataByID(curKnAwardItem.ID);
+                        rCurShowAward.CurAwardName = rCurAwardItem.Name;
+                        rCurShowAward.CurAwardImg = rCurAwardItem.IconName;
                     }
-                    if (mCurShowAward == null)
+                    if (rCurShowAward == null)
                     {
                         Debug.LogError("未找到奖励");
                         break;
@@ -297,28 +297,28 @@ namespace Game
                     switch (i)
                     {
                         case 5:
-                            TurnTable.AwardName0 = mCurShowAward.CurAwardName;
-                            TurnTable.AwardImg0 = mCurShowAward.CurAwardImg;
+                            TurnTable.AwardName0 = rCurShowAward.CurAwardName;
+                            TurnTable.AwardImg0 = rCurShowAward.CurAwardImg;
                             break;
                         case 4:
-                            TurnTable.AwardName1 = mCurShowAward.CurAwardName;
-                            TurnTable.AwardImg1 = mCurShowAward.CurAwardImg;
+                            TurnTable.AwardName1 = rCurShowAward.CurAwardName;
+                            TurnTable.AwardImg1 = rCurShowAward.CurAwardImg;
                             break;
                         case 3:
-                            TurnTable.AwardName2 = mCurShowAward.CurAwardName;
-                            TurnTable.AwardImg2 = mCurShowAward.CurAwardImg;
+                            TurnTable.AwardName2 = rCurShowAward.CurAwardName;
+                            TurnTable.AwardImg2 = rCurShowAward.CurAwardImg;
                             break;
                         case 2:
-                            TurnTable.AwardName3 = mCurShowAward.CurAwardName;
-                            TurnTable.AwardImg3 = mCurShowAward.CurAwardImg;
+                            TurnTable.AwardName3 = rCurShowAward.CurAwardName;
+                            TurnTable.AwardImg3 = rCurShowAward.CurAwardImg;
                             break;
                         case 1:
-                            TurnTable.AwardName4 = mCurShowAward.CurAwardName;
-                            TurnTable.AwardImg4 = mCurShowAward.CurAwardImg;
+                            TurnTable.AwardName4 = rCurShowAward.CurAwardName;
+                            TurnTable.AwardImg4 = rCurShowAward.CurAwardImg;
                             break;
                         case 0:
-                            TurnTable.AwardName5 = mCurShowAward.CurAwardName;
-                            TurnTable.AwardImg5 = mCurShowAward.CurAwardImg;
+                            TurnTable.AwardName5 = rCurShowAward.CurAwardName;
+                            TurnTable.AwardImg5 = rCurShowAward.CurAwardImg;
                             break;
                     }
                 }
